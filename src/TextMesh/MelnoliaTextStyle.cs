@@ -1,6 +1,4 @@
-using MelnoliaLocalizationEngine.Runtime;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace PrivoDex.TextMesh
 {
