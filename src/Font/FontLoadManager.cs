@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace PrivoDex.Font
 {
@@ -143,8 +144,21 @@ namespace PrivoDex.Font
             }
         }
 
+        /// <summary>
+        /// Logs one line per entry: asset name, kerning flag, loaded or pending, whether a load
+        /// gave no FontInfo, and how many objects demand it.
+        /// </summary>
         public static void DumpLoadInfo()
         {
+            for (int index = 0; index < m_loadList.Count; ++index)
+            {
+                LoadDemand loadDemand = m_loadList[index].demand;
+                bool loaded = index < m_numSatisfiedLoads;
+                Debug.Log(string.Format("FontLoadManager: '{0}' ignoreKerning={1} {2}{3}, {4} demanding object(s)",
+                    loadDemand.assetName, loadDemand.ignoreKerning, loaded ? "loaded" : "pending",
+                    loaded && m_loadList[index].fontInfo == null ? " (no FontInfo)" : "",
+                    loadDemand.GetDemandCount()));
+            }
         }
 
         private static int FindLoadIndex(string assetName, bool ignoreKerning)
