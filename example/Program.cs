@@ -3,7 +3,6 @@
 // messages, and prints what the CanvasRenderers were given to draw.
 using System;
 using System.Globalization;
-using System.Reflection;
 using MelnoliaLocalization;
 using PrivoDex;
 using PrivoDex.Font;
@@ -32,9 +31,9 @@ internal static class Program
 		textObject.AddComponent<RectTransform>().rect = new Rect(0f, 0f, width, height);
 		CanvasRenderer textRenderer = textObject.AddComponent<CanvasRenderer>();
 		MelnoliaText melnoliaText = textObject.AddComponent<MelnoliaText>();
-		SetSerializedField(melnoliaText, "m_rawText", text);
-		SetSerializedField(melnoliaText, "m_FontSpec", fontSpec);
-		SetSerializedField(melnoliaText, "m_FontStyle", fontStyle);
+		SceneLoading.SetSerializedField(melnoliaText, "m_rawText", text);
+		SceneLoading.SetSerializedField(melnoliaText, "m_FontSpec", fontSpec);
+		SceneLoading.SetSerializedField(melnoliaText, "m_FontStyle", fontStyle);
 		textObject.SetActive(true);
 		melnoliaText.Rebuild();
 		Console.WriteLine("== MelnoliaText \"{0}\" in a {1} x {2} rect ==", text.Replace("\n", "\\n"), width, height);
@@ -57,13 +56,13 @@ internal static class Program
 		particleObject.AddComponent<RectTransform>().rect = new Rect(0f, 0f, width, height);
 		CanvasRenderer particleRenderer = particleObject.AddComponent<CanvasRenderer>();
 		CanvasStringParticleRenderer stringRenderer = particleObject.AddComponent<CanvasStringParticleRenderer>();
-		SetSerializedField(stringRenderer, "m_FontSpec", fontSpec);
-		SetSerializedField(stringRenderer, "m_FontStyle", fontStyle);
-		SetSerializedField(stringRenderer, "m_CenterText", true);
-		SetSerializedField(stringRenderer, "m_Material", new Material());
+		SceneLoading.SetSerializedField(stringRenderer, "m_FontSpec", fontSpec);
+		SceneLoading.SetSerializedField(stringRenderer, "m_FontStyle", fontStyle);
+		SceneLoading.SetSerializedField(stringRenderer, "m_CenterText", true);
+		SceneLoading.SetSerializedField(stringRenderer, "m_Material", new Material());
 		StringParticleAnimator animator = particleObject.AddComponent<StringParticleAnimator>();
-		SetSerializedField(animator, "m_MaxStringLength", 8);
-		SetSerializedField(animator, "m_MaxParticleCount", 4);
+		SceneLoading.SetSerializedField(animator, "m_MaxStringLength", 8);
+		SceneLoading.SetSerializedField(animator, "m_MaxParticleCount", 4);
 		animator.m_ParticleTypes = new[] { PopUpType() };
 		particleObject.SetActive(true);
 
@@ -104,23 +103,6 @@ internal static class Program
 			m_ColorImpact = impactTint,
 			m_ParticleLife = 1f,
 		};
-	}
-
-	/// <summary>
-	/// Sets a serialized field by its name, as the engine's scene loading does.
-	/// </summary>
-	private static void SetSerializedField(object target, string fieldName, object value)
-	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				field.SetValue(target, value);
-				return;
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, fieldName);
 	}
 
 	private static void PrintQuads(Mesh mesh, int maxQuads)
