@@ -191,7 +191,7 @@ namespace PrivoDex
 			Refresh();
 
 			// The checks run in decreasing cost order: a full rebuild also redoes the effects and
-			// the color, and an effect rebuild is assumed to cover recoloring.
+			// the color, but an effect rebuild leaves the color, so a recolor may follow it.
 			if (m_needRebuild)
 			{
 				RebuildMesh();
@@ -200,7 +200,7 @@ namespace PrivoDex
 			{
 				RebuildEffects();
 			}
-			else if (m_needRecolor)
+			if (m_needRecolor)
 			{
 				RecolorMesh();
 			}
@@ -294,6 +294,11 @@ namespace PrivoDex
 			}
 			set
 			{
+				if (!m_IsInitialized)
+				{
+					InitPrivateData();
+				}
+
 				m_FontSpec = value;
 				// The shadow copy is updated together with the field, so the compare in
 				// UpdateFontInfo stays in step with it.
@@ -308,6 +313,7 @@ namespace PrivoDex
 					UpdateMultilineText();
 
 					m_needRebuild = true;
+					SetVerticesDirty();
 					SetMaterialDirty();
 				}
 			}
@@ -325,6 +331,11 @@ namespace PrivoDex
 			}
 			set
 			{
+				if (!m_IsInitialized)
+				{
+					InitPrivateData();
+				}
+
 				m_FontStyle = value;
 
 				// All three checks run before any branch, so the shadow copies of every property
@@ -840,9 +851,11 @@ namespace PrivoDex
 		public void OnMelnoliaTextStyleInspectorChange()
 		{
 			// Runs the same checks as the FontStyle setter, but without the rewrap step.
-			UpdateLayout(false);
-			UpdateGradientTiling();
-			UpdateEffects(false);
+			bool needUpdateLayout = UpdateLayout(false);
+			bool needUpdateGradientTiling = UpdateGradientTiling();
+			bool needUpdateEffects = UpdateEffects(false);
+			m_needRebuild = m_needRebuild || needUpdateLayout || needUpdateGradientTiling;
+			m_needEffectRebuild = m_needEffectRebuild || needUpdateEffects;
 			SetVerticesDirty();
 		}
 

@@ -87,6 +87,50 @@ namespace PrivoDex.Tests
 		}
 
 		[Fact]
+		public void InspectorHookColourWithEffectFontSpecAndSettersOnANewComponentReachTheMesh()
+		{
+			MelnoliaTextStyle style = Style();
+			MelnoliaText text = Text("AV", style);
+			Mesh mesh = MeshOf(text);
+
+			style.m_OutlineWidth = 0.2f;
+			text.OnMelnoliaTextStyleInspectorChange();
+			text.Rebuild();
+			Assert.All(mesh.uv2, uv => Assert.Equal((5 << 18) | (20 << 12), uv.x));
+
+			text.color = Color.green;
+			style.m_OutlineWidth = 0.1f;
+			text.OnMelnoliaTextStyleInspectorChange();
+			text.Rebuild();
+			Assert.All(mesh.uv2, uv => Assert.Equal((5 << 18) | (10 << 12), uv.x));
+			Assert.All(mesh.colors32, c => Assert.Equal("RGBA(0, 255, 0, 255)", c.ToString()));
+
+			text.FontSpec = Spec("TestFont", true);
+			text.Rebuild();
+			AssertClose(Box(9f, 48f, 15f, 40f), Corners(mesh, 1));
+
+			style.m_CharacterSize = 20;
+			text.OnMelnoliaTextStyleInspectorChange();
+			text.Rebuild();
+			AssertClose(Box(18f, 46f, 30f, 30f), Corners(mesh, 1));
+
+			foreach (bool specFirst in new[] { true, false })
+			{
+				GameObject gameObject = new GameObject("New");
+				gameObject.AddComponent<RectTransform>().rect = new Rect(0f, 0f, 100f, 50f);
+				gameObject.AddComponent<CanvasRenderer>();
+				MelnoliaText added = gameObject.AddComponent<MelnoliaText>();
+				if (specFirst)
+					added.FontSpec = Spec("TestFont");
+				added.FontStyle = Style();
+				added.FontSpec = Spec("TestFont");
+				added.text = "AV";
+				added.Rebuild();
+				AssertClose(Box(7f, 48f, 13f, 40f), Corners(MeshOf(added), 1));
+			}
+		}
+
+		[Fact]
 		public void DebugDrawDrawsGlyphBoxesAndBothBoundingBoxes()
 		{
 			MelnoliaText text = null;
