@@ -29,14 +29,13 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
 	private Mesh							m_Mesh;
 	
 	/// <summary>
-	/// Keyed by the text's hash code, not the text, so two different strings with equal hashes
-	/// share one layout.
+	/// Keyed by the text itself, so two different strings never share one layout.
 	/// </summary>
-	private Dictionary<int, StringParticleVertexData>	m_UIVertexCache;
+	private Dictionary<string, StringParticleVertexData>	m_UIVertexCache;
 	/// <summary>
 	/// Reused between frames so that collecting expired keys allocates nothing in steady state.
 	/// </summary>
-	private List<int>									m_ExpiredKeys;
+	private List<string>								m_ExpiredKeys;
 
 	void OnDestroy()
 	{
@@ -64,8 +63,8 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
 		
 		if ( m_UIVertexCache == null )
 		{
-			m_UIVertexCache		= new Dictionary<int, StringParticleVertexData>();
-			m_ExpiredKeys		= new List<int>();
+			m_UIVertexCache		= new Dictionary<string, StringParticleVertexData>();
+			m_ExpiredKeys		= new List<string>();
 		}
 		else
 		{
@@ -117,7 +116,7 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
 			var particle		= m_Particles[i];
 
 			StringParticleVertexData vertexData = null;
-			if ( m_UIVertexCache.TryGetValue( particle.m_Text.GetHashCode(), out vertexData ) )
+			if ( m_UIVertexCache.TryGetValue( particle.m_Text, out vertexData ) )
 			{
 				m_NumVertices	+= vertexData.m_PackedVertices.Length * 4;
 				vertexData.m_NumRefs++;
@@ -130,7 +129,7 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
 
 				// Shifts the layout so the centre of its bounding box sits at the origin, letting
 				// particle position mark the text's middle.
-				if ( m_CenterText )
+				if ( m_CenterText && packedVerts.Length > 0 )
 				{
 					float minX	= packedVerts[0].m_PositionMin.x;
 					float maxX	= packedVerts[0].m_PositionMax.x;
@@ -161,7 +160,7 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
 				m_NumVertices	+= packedVerts.Length * 4;
 				// A new entry starts with one reference, so it survives the purge in this same
 				// call.
-				m_UIVertexCache[ particle.m_Text.GetHashCode() ] = new StringParticleVertexData(packedVerts);
+				m_UIVertexCache[ particle.m_Text ] = new StringParticleVertexData(packedVerts);
 			}
 		}
 			
@@ -213,7 +212,7 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
 			scale			= particle.m_Scale;
 			offset			= particle.m_Position;
 
-			if ( m_UIVertexCache.TryGetValue( particle.m_Text.GetHashCode(), out vertexData ) )
+			if ( m_UIVertexCache.TryGetValue( particle.m_Text, out vertexData ) )
 			{
 				// Each glyph yields four vertices in order top-left, top-right, bottom-right,
 				// bottom-left; only the top edge gets the skew, slanting the glyph.

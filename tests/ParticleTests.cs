@@ -100,7 +100,7 @@ namespace PrivoDex.Tests
 			TextTests.AssertClose(Box(2f, 16f, 14f, 0f), Corners(mesh, 2));
 
 			CanvasStringParticleRenderer centred = Animator(centre: true).GetComponent<CanvasStringParticleRenderer>();
-			centred.SetParticles(new[] { Particle("AB", 0f, 0f, 1f, 1f, Color.white) }, 1);
+			centred.SetParticles(new[] { Particle("", 0f, 0f, 1f, 1f, Color.white), Particle("AB", 0f, 0f, 1f, 1f, Color.white) }, 2);
 			TextTests.AssertClose(Box(-7f, 4f, -1f, -4f), Corners(MeshOf(centred), 0));
 		}
 

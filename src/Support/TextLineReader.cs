@@ -46,9 +46,9 @@ namespace PrivoDex.Support
 			m_currentLine.m_length = 0;
 
 			m_nextLine.m_sourceLineNumber = 1;
-			// The constructor already moves to the first line start, which may skip leading
-			// newlines depending on the options.
-			m_nextLine.m_startIndex = GetNextStartIndex(0);
+			// The constructor already moves to the first line start, which skips leading
+			// newlines only with blank-line skipping on; without it they end an empty first line.
+			m_nextLine.m_startIndex = (m_skipBlankLines || (m_contents.ContraSpanLength(k_lineSeparatorCharString, 0) > 0)) ? GetNextStartIndex(0) : 0;
 		}
 
 		/// <summary>
@@ -76,7 +76,7 @@ namespace PrivoDex.Support
 			m_nextLine.m_sourceLineNumber = 1;
 			// GetNextStartIndex changes m_nextLine.m_sourceLineNumber as a side effect, which is
 			// why the whole struct is saved and restored around the count.
-			m_nextLine.m_startIndex = GetNextStartIndex(0);
+			m_nextLine.m_startIndex = (m_skipBlankLines || (m_contents.ContraSpanLength(k_lineSeparatorCharString, 0) > 0)) ? GetNextStartIndex(0) : 0;
 
 			LineInfo tempLine;
 			tempLine.m_sourceLineNumber = 0;
@@ -272,10 +272,15 @@ namespace PrivoDex.Support
 				char a = m_contents[startIndex];
 				if (a == '\n')
 				{
-					// A line feed resets the carriage return count, so CRLF counts as a single
-					// break.
+					// Without blank-line skipping, bare carriage returns before a CRLF are left to
+					// the rewind below, so each of them ends an empty line of its own.
+					if (numNewLines > 1 && !m_skipBlankLines)
+					{
+						break;
+					}
+					// A CRLF counts as a single break; each earlier carriage return counts as one.
+					m_nextLine.m_sourceLineNumber += (numNewLines > 1) ? numNewLines : 1;
 					numNewLines = 0;
-					m_nextLine.m_sourceLineNumber++;
 					if (m_skipBlankLines)
 					{
 						continue;
