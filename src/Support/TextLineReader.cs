@@ -46,9 +46,8 @@ namespace PrivoDex.Support
 			m_currentLine.m_length = 0;
 
 			m_nextLine.m_sourceLineNumber = 1;
-			// The constructor already moves to the first line start, which skips leading
-			// newlines only with blank-line skipping on; without it they end an empty first line.
-			m_nextLine.m_startIndex = (m_skipBlankLines || (m_contents.ContraSpanLength(k_lineSeparatorCharString, 0) > 0)) ? GetNextStartIndex(0) : 0;
+			// The constructor already moves to the first line start.
+			m_nextLine.m_startIndex = GetFirstStartIndex();
 		}
 
 		/// <summary>
@@ -76,7 +75,7 @@ namespace PrivoDex.Support
 			m_nextLine.m_sourceLineNumber = 1;
 			// GetNextStartIndex changes m_nextLine.m_sourceLineNumber as a side effect, which is
 			// why the whole struct is saved and restored around the count.
-			m_nextLine.m_startIndex = (m_skipBlankLines || (m_contents.ContraSpanLength(k_lineSeparatorCharString, 0) > 0)) ? GetNextStartIndex(0) : 0;
+			m_nextLine.m_startIndex = GetFirstStartIndex();
 
 			LineInfo tempLine;
 			tempLine.m_sourceLineNumber = 0;
@@ -229,6 +228,18 @@ namespace PrivoDex.Support
 				return (ch == ' ') || (ch == '\t');
 		}
 
+
+		/// <summary>
+		/// Gets the start index of the first line.
+		/// </summary>
+		/// <returns>The first start index.</returns>
+		/// <remarks>
+		/// Leading newlines are skipped only with blank-line skipping on; without it they end an empty first line.
+		/// </remarks>
+		private int GetFirstStartIndex()
+		{
+			return (m_skipBlankLines || (m_contents.ContraSpanLength(k_lineSeparatorCharString, 0) > 0)) ? GetNextStartIndex(0) : 0;
+		}
 
 		/// <summary>
 		/// Gets the next start index.
