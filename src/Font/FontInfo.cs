@@ -16,53 +16,51 @@ namespace PrivoDex.Font
             RawFontInfo.CommonInfo commonInfo = rawFontInfo.m_commonInfo;
             // Share of the line that lies below the baseline. Example: base 48, line height 64
             // gives 1 - 0.75 = 0.25.
-            this.BaseRatio = 1f - (float) commonInfo.m_base / (float) commonInfo.m_lineHeight;
+            this.BaseRatio = 1f - (float) commonInfo.m_base / commonInfo.m_lineHeight;
             // Converts pixel values to line units. Example: line height 64 gives a scale of 1/64,
             // so an advance of 32 px becomes 0.5.
-            this.Scale = 1f / (float) commonInfo.m_lineHeight;
+            this.Scale = 1f / commonInfo.m_lineHeight;
             // The kerning list is null when the kerning section was skipped, so zero pairs are
             // allowed.
-            int num = rawFontInfo.m_kerningList != null ? rawFontInfo.m_kerningList.Count : 0;
-            this.m_kerningDictionary = new Dictionary<uint, float>(num);
-            float num1 = (float) commonInfo.m_atlasWidth;
-            float num2 = (float) commonInfo.m_atlasHeight;
-            float scale = this.Scale;
+            int numKernings = rawFontInfo.m_kerningList != null ? rawFontInfo.m_kerningList.Count : 0;
+            this.m_kerningDictionary = new Dictionary<uint, float>(numKernings);
+            float atlasWidth = commonInfo.m_atlasWidth;
+            float atlasHeight = commonInfo.m_atlasHeight;
             this.m_charInfoDictionary = new Dictionary<ushort, ICharInfo>(rawFontInfo.m_charInfoDictionary.Count);
-            foreach (KeyValuePair<ushort, RawFontInfo.CharInfo> keyValuePair1 in rawFontInfo.m_charInfoDictionary)
+            foreach (KeyValuePair<ushort, RawFontInfo.CharInfo> keyValuePair in rawFontInfo.m_charInfoDictionary)
             {
-                RawFontInfo.CharInfo charInfo = keyValuePair1.Value;
-                FontInfo.MutableCharTextureInfo charTextureInfo = new FontInfo.MutableCharTextureInfo();
-                charTextureInfo.m_textureTilingX = (float) charInfo.m_atlasRectWidth / num1;
-                charTextureInfo.m_textureTilingY = (float) charInfo.m_atlasRectHeight / num2;
-                charTextureInfo.m_textureOffsetX = (float) charInfo.m_atlasRectX / num1;
+                RawFontInfo.CharInfo charInfo = keyValuePair.Value;
+                MutableCharTextureInfo charTextureInfo = new MutableCharTextureInfo();
+                charTextureInfo.m_textureTilingX = charInfo.m_atlasRectWidth / atlasWidth;
+                charTextureInfo.m_textureTilingY = charInfo.m_atlasRectHeight / atlasHeight;
+                charTextureInfo.m_textureOffsetX = charInfo.m_atlasRectX / atlasWidth;
                 // The atlas rows count down from the top but texture v counts up, so the offset is
                 // taken from the glyph's bottom edge. Example: y 10, height 20 in a 256 atlas
                 // gives 1 - 30/256.
-                charTextureInfo.m_textureOffsetY = 1f - ((float) charInfo.m_atlasRectY + (float) charInfo.m_atlasRectHeight) / num2;
+                charTextureInfo.m_textureOffsetY = 1f - ((float) charInfo.m_atlasRectY + charInfo.m_atlasRectHeight) / atlasHeight;
                 charTextureInfo.m_id = charInfo.m_id;
-                FontInfo.MutableCharObjectInfo charObjectInfo = new FontInfo.MutableCharObjectInfo();
-                charObjectInfo.m_border = scale * (float) charInfo.m_border;
-                charObjectInfo.m_borderOffset = scale * (float) charInfo.m_borderOffset;
-                charObjectInfo.m_offsetX = scale * (float) charInfo.m_xOffset;
-                charObjectInfo.m_offsetY = scale * (float) charInfo.m_yOffset;
-                charObjectInfo.m_advance = scale * (float) charInfo.m_xAdvance;
-                charObjectInfo.m_height = scale * (float) charInfo.m_atlasRectHeight;
-                charObjectInfo.m_width = scale * (float) charInfo.m_atlasRectWidth;
-                FontInfo.MutableCharInfo mutableCharInfo = new FontInfo.MutableCharInfo(charTextureInfo, charObjectInfo);
+                MutableCharObjectInfo charObjectInfo = new MutableCharObjectInfo();
+                charObjectInfo.m_border = this.Scale * charInfo.m_border;
+                charObjectInfo.m_borderOffset = this.Scale * charInfo.m_borderOffset;
+                charObjectInfo.m_offsetX = this.Scale * charInfo.m_xOffset;
+                charObjectInfo.m_offsetY = this.Scale * charInfo.m_yOffset;
+                charObjectInfo.m_advance = this.Scale * charInfo.m_xAdvance;
+                charObjectInfo.m_height = this.Scale * charInfo.m_atlasRectHeight;
+                charObjectInfo.m_width = this.Scale * charInfo.m_atlasRectWidth;
+                MutableCharInfo mutableCharInfo = new MutableCharInfo(charTextureInfo, charObjectInfo);
                 // Add throws if two glyphs share an id; the raw dictionary already kept only the
                 // last one of each.
-                this.m_charInfoDictionary.Add(charInfo.m_id, (ICharInfo) mutableCharInfo);
-                if (num > 0)
+                this.m_charInfoDictionary.Add(charInfo.m_id, mutableCharInfo);
+                if (numKernings > 0)
                 {
-                    // End of this glyph's range in the shared kerning list (exclusive), not a
-                    // first index.
-                    int firstKerningIndex = charInfo.m_firstKerningIndex + charInfo.m_numKernings;
-                    for (int index = charInfo.m_firstKerningIndex; index < firstKerningIndex; ++index)
+                    // End of this glyph's range in the shared kerning list (exclusive).
+                    int endKerningIndex = charInfo.m_firstKerningIndex + charInfo.m_numKernings;
+                    for (int index = charInfo.m_firstKerningIndex; index < endKerningIndex; ++index)
                     {
-                        float num3 = (float) rawFontInfo.m_kerningList[index].Amount * this.Scale;
+                        float amount = rawFontInfo.m_kerningList[index].Amount * this.Scale;
                         uint key = this.MakeKerningKey(charInfo.m_id, rawFontInfo.m_kerningList[index].Second);
                         // Add throws on a repeated (first, second) pair.
-                        this.m_kerningDictionary.Add(key, num3);
+                        this.m_kerningDictionary.Add(key, amount);
                     }
                 }
             }
@@ -93,9 +91,9 @@ namespace PrivoDex.Font
         /// </summary>
         public float GetKerningAdjustment(ushort first, ushort second)
         {
-            float num = 0.0f;
-            this.m_kerningDictionary.TryGetValue(this.MakeKerningKey(first, second), out num);
-            return num;
+            float adjustment;
+            this.m_kerningDictionary.TryGetValue(this.MakeKerningKey(first, second), out adjustment);
+            return adjustment;
         }
 
         private uint MakeKerningKey(ushort first, ushort second)
@@ -110,12 +108,12 @@ namespace PrivoDex.Font
         /// </summary>
         private class MutableCharInfo : ICharInfo
         {
-            private FontInfo.MutableCharTextureInfo m_textureInfo;
-            private FontInfo.MutableCharObjectInfo m_objectInfo;
+            private MutableCharTextureInfo m_textureInfo;
+            private MutableCharObjectInfo m_objectInfo;
 
             public MutableCharInfo(
-              FontInfo.MutableCharTextureInfo textureInfo,
-              FontInfo.MutableCharObjectInfo objectInfo)
+              MutableCharTextureInfo textureInfo,
+              MutableCharObjectInfo objectInfo)
             {
                 this.m_textureInfo = textureInfo;
                 this.m_objectInfo = objectInfo;
