@@ -58,9 +58,7 @@ namespace PrivoDex.Font
         {
             magic = m_reader.ReadUInt32();
             sectionLength = m_reader.ReadUInt32();
-            var valid = IsValidMagic(magic);
-            var valid1 = IsValidSectionLength(sectionLength);
-            return valid && valid1;
+            return IsValidMagic(magic) && IsValidSectionLength(sectionLength);
         }
 
         private const int k_sectionLengthGranularity = 0x4;

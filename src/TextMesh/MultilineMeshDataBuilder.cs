@@ -32,7 +32,7 @@ namespace PrivoDex.TextMesh
         {
             // All effect settings are packed into one float so they fit in uv1.x; the value is the
             // same for every vertex.
-            float num1 = Helper.PackEffects(fontStyle.m_GlowWidth, fontStyle.m_GlowFeather, fontStyle.m_Weight, fontStyle.m_OutlineWidth);
+            float packedEffects = Helper.PackEffects(fontStyle.m_GlowWidth, fontStyle.m_GlowFeather, fontStyle.m_Weight, fontStyle.m_OutlineWidth);
             int count = vbo.Count;
             // Steps one quad at a time, so the count must be a multiple of four or the index + 3
             // reads run past the end.
@@ -41,16 +41,16 @@ namespace PrivoDex.TextMesh
                 // UIVertex is a struct, so each vertex is copied out, changed and written back;
                 // changing the copy alone would have no effect.
                 UIVertex uiVertex = vbo[index];
-                uiVertex.uv1.x = num1;
+                uiVertex.uv1.x = packedEffects;
                 vbo[index] = uiVertex;
                 uiVertex = vbo[index + 1];
-                uiVertex.uv1.x = num1;
+                uiVertex.uv1.x = packedEffects;
                 vbo[index + 1] = uiVertex;
                 uiVertex = vbo[index + 2];
-                uiVertex.uv1.x = num1;
+                uiVertex.uv1.x = packedEffects;
                 vbo[index + 2] = uiVertex;
                 uiVertex = vbo[index + 3];
-                uiVertex.uv1.x = num1;
+                uiVertex.uv1.x = packedEffects;
                 vbo[index + 3] = uiVertex;
             }
         }
