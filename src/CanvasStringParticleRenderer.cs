@@ -286,8 +286,8 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
 			// Steps in fours because every glyph was written as exactly one quad above.
 			for (int i = 0; i < particleIndex; i += 4)
 			{
-				Array.Copy(m_OutputVertices, i, s_QuadCache, 0, 4);
-				vh.AddUIVertexQuad(s_QuadCache);
+				Array.Copy(m_OutputVertices, i, m_QuadCache, 0, 4);
+				vh.AddUIVertexQuad(m_QuadCache);
 			}
 
 			vh.FillMesh(m_Mesh);
@@ -299,7 +299,7 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
 	/// <summary>
 	/// Reused per quad to avoid allocating a four-vertex array for each glyph.
 	/// </summary>
-	UIVertex[] s_QuadCache = new UIVertex[4];
+	UIVertex[] m_QuadCache = new UIVertex[4];
 
 
 	/// <summary>

@@ -43,7 +43,7 @@ namespace PrivoDex.TextMesh
         public void DrawDebugMesh(Matrix4x4 worldMatrix, List<UIVertex> vbo)
         {
             // The line colour is passed as a packed 32-bit value.
-            m_builder.DrawDebugMesh(worldMatrix, vbo, 4278255360U);
+            m_builder.DrawDebugMesh(worldMatrix, vbo, 0xFF00FF00);
         }
     }
 }
