@@ -1,7 +1,6 @@
 using System;
 using PrivoDex.Font;
 using PrivoDex.Support;
-using PrivoDex.TextMesh;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -133,8 +132,6 @@ namespace PrivoDex.TextMesh
         public static void BuildToSimple(FontInfo fontInfo, Substring ss, MelnoliaTextStyle fontStyle, float xPos, float yPos,
             Rect rect, UnityEngine.Color32 textColor, ref System.Collections.Generic.List<UIVertex> vbo)
         {
-            int numGraphic = 0;
-
             float height = fontStyle.m_CharacterSize;
             float dBaseLine = yPos + height;
 
@@ -195,9 +192,7 @@ namespace PrivoDex.TextMesh
                     switch (fontStyle.m_HorizontalGradientTiling)
                     {
                         case EHorizontalGradientTiling.character:
-                            uv1x0 =
-                                charInfo.BearingX - charInfo
-                                    .Border * 0.5f; // Note: We don't subtract the width because the width we're computing is already the real width.
+                            uv1x0 = charInfo.BearingX - charInfo.Border * 0.5f; // Note: We don't subtract the width because the width we're computing is already the real width.
                             uv1x1 = uv1x0 + charInfo.Width;
                             break;
                         case EHorizontalGradientTiling.container:
@@ -260,8 +255,6 @@ namespace PrivoDex.TextMesh
                     vertex.uv1.x = packedEffectData;
                     vertex.uv1.y = PackGradientCoords(uv1x0, uv1y0);
                     vbo.Add(vertex);
-
-                    ++numGraphic;
                 }
 
                 previousTransformedChar = transformedChar;
@@ -343,9 +336,7 @@ namespace PrivoDex.TextMesh
                     switch (fontStyle.m_HorizontalGradientTiling)
                     {
                         case EHorizontalGradientTiling.character:
-                            uv1x0 =
-                                charInfo.BearingX - charInfo
-                                    .Border * 0.5f; // Note: We don't subtract the width because the width we're computing is already the real width.
+                            uv1x0 = charInfo.BearingX - charInfo.Border * 0.5f; // Note: We don't subtract the width because the width we're computing is already the real width.
                             uv1x1 = uv1x0 + charInfo.Width;
                             break;
                         case EHorizontalGradientTiling.container:
@@ -411,8 +402,6 @@ namespace PrivoDex.TextMesh
         public static void BuildDebugMesh(FontInfo fontInfo, Substring ss, MelnoliaTextStyle fontStyle, float xPos, float yPos,
             ref System.Collections.Generic.List<UIVertex> vbo)
         {
-            int numGraphic = 0;
-
             float height = fontStyle.m_CharacterSize;
             float dBaseLine = yPos + height;
 
@@ -451,8 +440,6 @@ namespace PrivoDex.TextMesh
                     vbo.Add(vertex);
                     vertex.position = new Vector3(x0, y1, 0.0f);
                     vbo.Add(vertex);
-
-                    ++numGraphic;
                 }
 
                 previousTransformedChar = transformedChar;
