@@ -59,7 +59,7 @@ namespace PrivoDex
 		/// <summary>
 		/// Cached UI Graphic color to multiply into the tint color of the vertices.
 		/// </summary>
-		protected Color32 m_CachedColor = (Color32)Color.white;
+		protected Color32 m_CachedColor = Color.white;
 
 		/// <summary>
 		/// Cached vertices of the text mesh.
@@ -150,7 +150,6 @@ namespace PrivoDex
 			m_textLineList = null;
 			m_wrappedLineList = null;
 
-			m_CachedVbo = null;
 			m_IsInitialized = false;
 		}
 

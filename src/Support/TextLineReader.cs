@@ -280,8 +280,8 @@ namespace PrivoDex.Support
 			int numNewLines = 0;
 			for ( ; startIndex < m_contentLength; startIndex++)
 			{
-				char a = m_contents[startIndex];
-				if (a == '\n')
+				char ch = m_contents[startIndex];
+				if (ch == '\n')
 				{
 					// Without blank-line skipping, bare carriage returns before a CRLF are left to
 					// the rewind below, so each of them ends an empty line of its own.
@@ -304,7 +304,7 @@ namespace PrivoDex.Support
 						break;
 					}
 				}
-				else if(a == '\r')
+				else if(ch == '\r')
 				{
 					numNewLines++;
 				}
