@@ -17,7 +17,7 @@ internal static class Program
 		float width = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : 200f;
 		float height = args.Length > 2 ? float.Parse(args[2], CultureInfo.InvariantCulture) : 100f;
 
-		// 1-2. The font asset and the style asset, set up as the inspector does.
+		// The font asset and the style asset, set up as the inspector does.
 		PrivoDexSpec fontSpec = ScriptableObject.CreateInstance<PrivoDexSpec>();
 		fontSpec.OnInspectorChange("ExampleFont", false);
 		fontSpec.textAssetName = "ExampleFont";
@@ -25,7 +25,7 @@ internal static class Program
 		MelnoliaTextStyle fontStyle = ScriptableObject.CreateInstance<MelnoliaTextStyle>();
 		fontStyle.m_CharacterSize = 16;
 
-		// 3. A MelnoliaText, loaded inactive, filled, then activated and rebuilt.
+		// A MelnoliaText, loaded inactive, filled, then activated and rebuilt.
 		GameObject textObject = new GameObject("Text");
 		textObject.SetActive(false);
 		textObject.AddComponent<RectTransform>().rect = new Rect(0f, 0f, width, height);
@@ -40,7 +40,7 @@ internal static class Program
 		PrintQuads(textRenderer.mesh, int.MaxValue);
 		Console.WriteLine("bounding rectangle: {0}", melnoliaText.ComputeLocalBoundingRectangle());
 
-		// 4. A MelnoliaTextLocalizer on the same object; its OnEnable sets the text.
+		// A MelnoliaTextLocalizer on the same object; its OnEnable sets the text.
 		TextLocalizationHelper.RegisterString("PLAYER", "Ada");
 		textObject.SetActive(false);
 		textObject.AddComponent<MelnoliaTextLocalizer>().templateText = "Welcome {PLAYER}!";
@@ -50,7 +50,7 @@ internal static class Program
 		Console.WriteLine("== MelnoliaTextLocalizer ==");
 		Console.WriteLine("text: \"{0}\", quads: {1}", melnoliaText.text, textRenderer.mesh.vertices.Length / 4);
 
-		// 5. A StringParticleAnimator driving a CanvasStringParticleRenderer.
+		// A StringParticleAnimator driving a CanvasStringParticleRenderer.
 		GameObject particleObject = new GameObject("Particles");
 		particleObject.SetActive(false);
 		particleObject.AddComponent<RectTransform>().rect = new Rect(0f, 0f, width, height);
